@@ -25,7 +25,7 @@ namespace KNmNomarWCF
                 Ejecutar(File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "datos.sql")));
             }
             ServiceHost host = new ServiceHost(typeof(KNmNomarWCF));
-            host.AddServiceEndpoint(typeof(IKNmNomarWCF), new NetTcpBinding(SecurityMode.None), "net.tcp://localhost:" + puerto + "/KNmNomarWCF");
+            host.AddServiceEndpoint(typeof(IKNmNomarWCF), new NetTcpBinding(), "net.tcp://localhost:" + puerto + "/KNmNomarWCF");
             host.Open();
             return host;
         }

@@ -1,6 +1,7 @@
 using System;
 using System.Data;
 using System.IO;
+using System.Reflection;
 using System.Runtime.InteropServices;
 using System.ServiceModel;
 using Xunit;
@@ -80,6 +81,11 @@ namespace KNmNomarBD.Tests
             string error;
             Assert.Equal(1, Entrar(new KNmNomar(), "18731", "otra", out datos, out error));
             Assert.Equal("Usuario o clave no válidos", error);
+            KNmNomar otro = new KNmNomar();
+            ServiceHost host = KNmNomarWCF.KNmNomarWCF.Hospedar("18735");
+            Entrar(otro, "18735", "kactus", out datos, out error);
+            host.Close();
+            Assert.Equal(1, otro.ProgramLogin(new object[] { "admin", "kactus" }, out datos, out error));
         }
 
         [Fact]
@@ -109,6 +115,31 @@ namespace KNmNomarBD.Tests
             Assert.Equal(DBNull.Value, nomar.AS_ApplyUpdates("cargos", delta.ToString(), -1, out errores, ref owner));
             Assert.Equal(0, errores);
             Assert.Equal("Desarrolladora", ((object[])Filas(nomar, "SELECT nom_carg FROM cargos WHERE cod_carg = 'DES'")[0])[0]);
+        }
+
+        [Fact]
+        public void Un_cambio_que_agota_el_tiempo_no_se_envia_de_nuevo()
+        {
+            KNmNomar otro = new KNmNomar();
+            object datos;
+            string error;
+            int recs, errores;
+            Action apurar = () => ((IContextChannel)typeof(KNmNomar).GetField("com", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(otro)).OperationTimeout = TimeSpan.FromSeconds(1);
+            KNmNomarWCF.KNmNomarWCF.Hospedar("18736");
+            Entrar(otro, "18736", "kactus", out datos, out error);
+            Filas(otro, "CREATE TEMP TABLE pruebas (nombre TEXT)");
+            Filas(otro, "CREATE TEMP VIEW lenta AS WITH RECURSIVE c(x) AS (SELECT 1 UNION ALL SELECT x + 1 FROM c WHERE x < 10000000) SELECT count(*) FROM c");
+            Filas(otro, "CREATE TEMP TRIGGER lento AFTER INSERT ON pruebas BEGIN SELECT * FROM lenta; END");
+            DataTable tabla = new DataTable();
+            tabla.ReadXml(new StringReader(Registros(otro, "pruebas", "", out recs)));
+            tabla.Rows.Add("delta");
+            StringWriter delta = new StringWriter();
+            tabla.WriteXml(delta, XmlWriteMode.DiffGram);
+            apurar();
+            Assert.Throws<COMException>(() => otro.AS_ApplyUpdates("pruebas", delta.ToString(), -1, out errores, ref owner));
+            apurar();
+            Assert.Throws<COMException>(() => otro.EjecutarSQL(new object[] { "INSERT INTO pruebas VALUES ('sql')" }, out datos, out error));
+            Assert.Equal(2, Filas(otro, "SELECT * FROM pruebas").Length);
         }
 
         [Fact]

@@ -30,7 +30,7 @@ namespace KNmNomarBD
             catch (CommunicationException e)
             { InicializaServer(); object d = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData); return d == null ? DBNull.Value : d; }
             catch (TimeoutException e)
-            { InicializaServer(); object d = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData); return d == null ? DBNull.Value : d;  }
+            { InicializaServer(); throw new COMException(e.GetType().FullName + Message); }
             catch (Exception e)
             { throw new COMException(e.GetType().FullName + e.Message); }
         }
@@ -177,9 +177,9 @@ namespace KNmNomarBD
             catch (FaultException e)
             { throw new COMException(e.Message); }
             catch (CommunicationException e)
-            { p_data_out = 0; p_txtError = e.Message; return 0; }
+            { p_data_out = 0; p_txtError = e.Message; return 1; }
             catch (TimeoutException e)
-            { p_data_out = 0; p_txtError = e.Message; return 0; }
+            { p_data_out = 0; p_txtError = e.Message; return 1; }
             catch (Exception e)
             { throw new COMException(e.Message); }
         }
@@ -315,11 +315,7 @@ namespace KNmNomarBD
             catch (TimeoutException e)
             {
                 InicializaServer();
-                object[] pDataINObj = (object[])pDataIN;
-                object[] outData;
-                int res = com.EjecutarSQL(pDataINObj, out outData, out pStError);
-                pDataOUT = outData;
-                return res;
+                throw new COMException(e.GetType().FullName + "  " + this.Message);
             }
             catch (Exception e)
             { throw new COMException(e.GetType().FullName + "  " + e.Message); }
