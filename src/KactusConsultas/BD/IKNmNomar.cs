@@ -7,7 +7,7 @@ namespace KNmNomarBD
     [Guid("21052B2B-D686-4466-9EBE-00E16AC1AF95")]
     public interface IKNmNomar
     {
-        void Set_Appserver(string valueA, string valueB);
+        void Set_Appserver(string pStServidor, string pStServicio);
         int ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError);
         int Generic(object pDataIN, out object pDataOUT);
         DateTime BuscarFechaServidor();

@@ -17,7 +17,7 @@ namespace KNmNomarBD
         private object g_data_out;
         private string g_Txterror;
 
-        private string g_valueA, g_valueB;
+        private string g_Servidor, g_Servicio;
 
         public object AS_ApplyUpdates(string ProviderName, object Delta, int MaxErrors, out int ErrorCount, ref object OwnerData)
         {
@@ -153,18 +153,18 @@ namespace KNmNomarBD
             { throw new COMException(e.GetType().FullName + e.Message); }
         }
 
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string pStServidor, string pStServicio)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
+            g_Servidor = pStServidor;
+            g_Servicio = pStServicio;
 
-            ServiceWrapper<IKNmNomarWCF> mContract = new ServiceWrapper<IKNmNomarWCF>(valueA, valueB);
+            ServiceWrapper<IKNmNomarWCF> mContract = new ServiceWrapper<IKNmNomarWCF>(pStServidor, pStServicio);
             com = mContract.Channel;
         }
 
         private void InicializaServer()
         {
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_Servidor, g_Servicio);
             if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
                 throw new COMException(g_Txterror);
         }
