@@ -158,8 +158,7 @@ namespace KNmNomarBD
             g_Servidor = pStServidor;
             g_Servicio = pStServicio;
 
-            ServiceWrapper<IKNmNomarWCF> mContract = new ServiceWrapper<IKNmNomarWCF>(pStServidor, pStServicio);
-            com = mContract.Channel;
+            com = new ServiceWrapper<IKNmNomarWCF>(pStServidor, pStServicio).Channel;
         }
 
         private void InicializaServer()
@@ -261,8 +260,7 @@ namespace KNmNomarBD
             try
             {
                 object[] pDataINObj = (object[])pDataIN;
-                int res = com.GenerarRMT(pDataINObj);
-                return res;
+                return com.GenerarRMT(pDataINObj);
             }
             catch (FaultException e)
             { throw new COMException(e.Message); }
